@@ -1,0 +1,33 @@
+using BackupDataConverter.Analyze;
+using System;
+using System.IO;
+
+namespace BackupDataConverter.Convert {
+	/// <summary>
+	/// 解析④の作成したオプションデータファイルを読み込むクラスです。
+	/// </summary>
+	public class MDIGI14OptionDataReader {
+		/// <summary>
+		///  Digi14のオプションデータファイルを読み込みます。
+		/// </summary>
+		/// <param name="path">ファイルパス</param>
+		/// <returns>Digi14のオプションデータファイルを読み込んだデータ</returns>
+		public MDIGI14OptionData Read(string path) {
+			try {
+				Log.MethodStart();
+				MDIGI14OptionData ret;
+				byte[] byteData = new byte[MDIGI14OptionData.MarshalSize];
+
+				using(var fs = new FileStream(path,FileMode.Open,FileAccess.Read)) {
+					// A short file leaves the rest of the buffer zeroed; the read count is not
+					// checked.
+					int readsize = fs.Read(byteData,0,MDIGI14OptionData.MarshalSize);
+					ret = MarshalUtils.ByteArrayToStructure<MDIGI14OptionData>(byteData);
+				}
+				return ret;
+			} finally {
+				Log.MethodEnd();
+			}
+		}
+	}
+}
