@@ -337,6 +337,12 @@ namespace BackupDataConverter
             }
         }
 
+        public void Write(string sMsg, TraceEventType eventType)
+        {
+            // skipFrames 2 makes the class-name column show the caller of this overload.
+            Write(string.Format("[{0}] {1}", eventType, sMsg), 2);
+        }
+
         public void Write(string sMsg, int skipFrames = 1)
         {
             try

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using BackupDataConverter.Config;
+using BackupDataConverter.IO;
 
 namespace BackupDataConverter.Convert
 {
@@ -82,6 +83,47 @@ namespace BackupDataConverter.Convert
                     option.RecStopTimestamp.Ticks / Constants.Times.TicksPer100Millisecond);
 
                 return destFileName + extension;
+            }
+            finally
+            {
+                Log.MethodEnd();
+            }
+        }
+
+        /// <summary>
+        /// 作業ファイルを変換後のファイル名でコピーする
+        /// </summary>
+        /// <param name="data">対象データ</param>
+        protected void CopyWorkFiles(ConvertInfo data)
+        {
+            try
+            {
+                Log.MethodStart();
+
+                var destFileName = Path.GetFileNameWithoutExtension(data.DestFilePath);
+                var destFolder = Path.GetDirectoryName(data.DestFilePath);
+
+                //フォルダがなければ作成
+                DirectoryAccessor.ExistsCreateIfNeeded(destFolder);
+
+                foreach (var filePath in data.WorkFilePathList)
+                {
+                    var srcExt = Path.GetExtension(filePath);
+                    var destFilePath = Path.Combine(Path.GetDirectoryName(data.DestFilePath), Path.GetFileNameWithoutExtension(data.DestFilePath));
+                    // Each work file keeps its own extension under the destination base name, so
+                    // .dtg and .rtg stay paired.
+                    FileAccessor.CopyFileUsingSourceExtension(filePath, destFilePath);
+
+                    var destPath = destFilePath + srcExt;
+                    FileAttributes attr = File.GetAttributes(destPath);
+                    // ReadOnly is cleared so that later deletes of the imported files during
+                    // cancel or overwrite do not fail.
+                    if ((attr & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                    {
+                        attr &= ~FileAttributes.ReadOnly;
+                        File.SetAttributes(destPath, attr);
+                    }
+                }
             }
             finally
             {

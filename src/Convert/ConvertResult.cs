@@ -3,21 +3,52 @@ using System;
 namespace BackupDataConverter.Convert
 {
     /// <summary>
+    /// ファイル処理結果
     /// データ変換結果
     /// </summary>
     public enum ConvertResult
     {
+        // Values are used as array indexes by DisplayName, so do not reorder or skip.
+
         /// <summary>
-        /// Values are used as array indexes by DisplayName, so do not reorder or skip.
+        /// 処理前
         /// </summary>
-        Raw,              // = 0
-        Success,          // = 1
-        Error,            // = 2
-        Overlap,          // = 3
-        Cancel,           // = 4
-        FileNameInValid,  // = 5
-        ExtensionInvalid, // = 6
-    }
+        BeforeProcessing = 0,
+        Raw = BeforeProcessing,              // = 0
+
+        /// <summary>
+        /// 成功
+        /// </summary>
+        Success = 1,          // = 1
+
+        /// <summary>
+        /// 失敗
+        /// </summary>
+        Failure = 2,
+        Error = Failure,            // = 2
+
+        /// <summary>
+        /// 重複エラー
+        /// </summary>
+        Overlap = 3,          // = 3
+
+        /// <summary>
+        /// キャンセル
+        /// </summary>
+        Cancel = 4,           // = 4
+
+        /// <summary>
+        /// 対象外ファイル
+        /// </summary>
+        NotRequiredFile = 5,
+        FileNameInValid = NotRequiredFile,  // = 5
+
+        /// <summary>
+        /// 拡張子無し
+        /// </summary>
+        InvalidExtension = 6,
+        ExtensionInvalid = InvalidExtension, // = 6
+    };
 
     public static class ConvertResultHelper
     {

@@ -85,28 +85,7 @@ namespace BackupDataConverter.Convert {
 					return data;
 				}
 
-				var destFileName = Path.GetFileNameWithoutExtension(data.DestFilePath);
-				var destFolder = Path.GetDirectoryName(data.DestFilePath);
-
-				//フォルダがなければ作成
-				DirectoryAccessor.ExistsCreateIfNeeded(destFolder);
-
-				foreach(var filePath in data.WorkFilePathList) {
-					var srcExt = Path.GetExtension(filePath);
-					var destFilePath = Path.Combine(Path.GetDirectoryName(data.DestFilePath),Path.GetFileNameWithoutExtension(data.DestFilePath));
-					// Each work file keeps its own extension under the destination base name, so
-					// .dtg and .rtg stay paired.
-					FileAccessor.CopyFileUsingSourceExtension(filePath,destFilePath);
-
-					var destPath = destFilePath + srcExt;
-					FileAttributes attr = File.GetAttributes(destPath);
-					// ReadOnly is cleared so that later deletes of the imported files during
-					// cancel or overwrite do not fail.
-					if((attr & FileAttributes.ReadOnly)== FileAttributes.ReadOnly) {
-						attr &= ~FileAttributes.ReadOnly;
-						File.SetAttributes(destPath,attr);
-					}
-				}
+				this.CopyWorkFiles(data);
 
 				var aifExst = Path.Combine(Path.GetDirectoryName(data.DestFilePath),Path.GetFileNameWithoutExtension(data.DestFilePath) + ".aif");
 				// The .aif is written last; Success is set only after all copies and this write
