@@ -81,7 +81,17 @@ namespace BackupDataConverter.View
                 this.buttonCancel.Enabled = true;
                 Log.TraceLog.Write(Constants.Log.DATA_READ_START);
                 this.dataConverter = new DataConverter();
-                List<ConvertInfo> convertInfoList = await Task.Run(() => this.dataConverter.Convert(folder, this.updateStatus, this.updateProgress));
+                List<ConvertInfo> convertInfoList;
+                try
+                {
+                    convertInfoList = await Task.Run(() => this.dataConverter.Convert(folder, this.updateStatus, this.updateProgress));
+                }
+                catch (Exception ex)
+                {
+                    // An exception from the worker is handed over here: under Mono it would not reach ThreadException.
+                    this.showSystemError(ex);
+                    return;
+                }
                 this.buttonCancel.Enabled = false;
                 this.buttonImport.Enabled = true;
 
