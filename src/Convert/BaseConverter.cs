@@ -100,7 +100,6 @@ namespace BackupDataConverter.Convert
             {
                 Log.MethodStart();
 
-                var destFileName = Path.GetFileNameWithoutExtension(data.DestFilePath);
                 var destFolder = Path.GetDirectoryName(data.DestFilePath);
 
                 //フォルダがなければ作成
