@@ -33,6 +33,11 @@ namespace BackupDataConverter
         private int retentionPeriod = 7;
         private bool stackTraceEnabled = true;
         private bool detailInfoEnabled = true;
+        /// <summary>
+        /// Set while a failed address lookup is being logged, so the entry that logs it does not
+        /// look the address up again.
+        /// </summary>
+        private bool ipAddressFailing = false;
 
         /// <summary>
         /// Captured once at type load and written into every detail row and used as the fallback
@@ -139,7 +144,12 @@ namespace BackupDataConverter
                 }
                 catch (Exception e)
                 {
-                    Write(e);
+                    if (!ipAddressFailing)
+                    {
+                        ipAddressFailing = true;
+                        Write(e);
+                        ipAddressFailing = false;
+                    }
                     return string.Empty;
                 }
             }

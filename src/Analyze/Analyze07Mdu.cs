@@ -528,8 +528,8 @@ namespace BackupDataConverter.Analyze
                 {
                     int timeIndex = (digiCurrentDayIndex * HalfSecCountPerDay) + digiCurrentDataIndex;
                     measurementDataInfo.DataList[timeIndex].Speed = (ushort)((speed) * 10);
-                    digiCurrentDataIndex++;
                 }
+                digiCurrentDataIndex++;
             };
 
             // 1ブロック分を解析する
@@ -804,8 +804,8 @@ namespace BackupDataConverter.Analyze
                             {
                                 int timeIndex = (this.revoCurrentDayIndex * HalfSecCountPerDay) + this.revoCurrentDataIndex;
                                 measurementInfo.DataList[timeIndex].Engine = (ushort)(engineRevolution * 20);
-                                this.revoCurrentDataIndex++;
                             }
+                            this.revoCurrentDataIndex++;
                         }
 
                         break;

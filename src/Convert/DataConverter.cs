@@ -250,6 +250,8 @@ namespace BackupDataConverter.Convert {
 				}
 			} catch(Exception err) {
 				Log.ErrorLog.Write(err);
+				// Without a complete backup the replaced records must not be deleted, so the run stops here.
+				throw;
 			} finally {
 				Log.MethodEnd();
 			}
@@ -324,6 +326,8 @@ namespace BackupDataConverter.Convert {
 				}
 			} catch(Exception err) {
 				Log.ErrorLog.Write(err);
+				// The backup folder is kept when a file could not be copied back, so the run stops here.
+				throw;
 			} finally {
 				Log.MethodEnd();
 			}

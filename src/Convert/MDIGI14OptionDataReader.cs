@@ -19,9 +19,11 @@ namespace BackupDataConverter.Convert {
 				byte[] byteData = new byte[MDIGI14OptionData.MarshalSize];
 
 				using(var fs = new FileStream(path,FileMode.Open,FileAccess.Read)) {
-					// A short file leaves the rest of the buffer zeroed; the read count is not
-					// checked.
+					// A short file is not option data.
 					int readsize = fs.Read(byteData,0,MDIGI14OptionData.MarshalSize);
+					if(readsize != MDIGI14OptionData.MarshalSize) {
+						throw new EndOfStreamException(string.Format("Read size error: request byte count was {0}, but FileStream.Read() returns {1} bytes.",MDIGI14OptionData.MarshalSize,readsize));
+					}
 					ret = MarshalUtils.ByteArrayToStructure<MDIGI14OptionData>(byteData);
 				}
 				return ret;

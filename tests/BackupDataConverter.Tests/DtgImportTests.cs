@@ -78,6 +78,20 @@ namespace BackupDataConverter.Tests
         }
 
         [Fact]
+        public void OlderRecordStaysWhenItCannotBeBackedUp()
+        {
+            WriteRecord(Folder("old"), "x");
+            Import(Path.Combine(Root, "old"), "x.dtg");
+            var before = FilesIn(day);
+            // A file where the backup folder should be made.
+            File.WriteAllText(Path.Combine(Root, @"C:\解析ソフト17", "ConverterLog", "backup"), "");
+            WriteRecord(Folder("new"), "x", stop: new byte[] { 0x26, 0x01, 0x05, 0x13, 0x30, 0 });
+
+            Assert.ThrowsAny<IOException>(() => Import(Path.Combine(Root, "new"), "x.dtg"));
+            Assert.Equal(before, FilesIn(day).Intersect(before));
+        }
+
+        [Fact]
         public void DtgAloneGetsRtgFromTheBytesAfterItsIndex()
         {
             var source = Folder("eu");
