@@ -56,7 +56,7 @@ namespace BackupDataConverter
         public Log(string filePath, bool isWriteEnabled)
         {
             this.FileName = filePath;
-            this.WriteEnbled = isWriteEnabled;
+            this.WriteEnabled = isWriteEnabled;
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace BackupDataConverter
             }
         }
 
-        public bool WriteEnbled
+        public bool WriteEnabled
         {
             get { return writeEnabled; }
             set { writeEnabled = value; }
@@ -360,7 +360,7 @@ namespace BackupDataConverter
 
                 StringBuilder sb = new StringBuilder();
 
-                if (!WriteEnbled)
+                if (!WriteEnabled)
                 {
                     return;
                 }

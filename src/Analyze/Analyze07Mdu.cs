@@ -80,18 +80,18 @@ namespace BackupDataConverter.Analyze
         /// .dtgファイル及び参照する.rtgファイルより計測データを取得する<br/>
         /// ※.dtg及び.rtgファイルは同じファイル名で同じディレクトリに置いてあること
         /// </summary>
-        /// <param name="pathNoExtention">
+        /// <param name="pathNoExtension">
         /// .dtgファイル及び参照する.rtgファイルのパス<br/>
         /// ※.dtg、.rtgファイルを含めないパスを指定
         /// </param>
         /// <param name="startTime">トリミング開始時間</param>
         /// <param name="endTime">トリミング終了時間</param>
         /// <returns></returns>
-        public ReturnValue<MeasurementDataInfo> GetMeasurementData(string pathNoExtention, DateTime startTime, DateTime endTime)
+        public ReturnValue<MeasurementDataInfo> GetMeasurementData(string pathNoExtension, DateTime startTime, DateTime endTime)
         {
             try
             {
-                Log.MethodStart(pathNoExtention, startTime, endTime);
+                Log.MethodStart(pathNoExtension, startTime, endTime);
 
                 this.InitExpandData();
 
@@ -99,7 +99,7 @@ namespace BackupDataConverter.Analyze
 
                 //デジタコのデータを作成
                 string dtgPath;
-                dtgPath = pathNoExtention + ".dtg";
+                dtgPath = pathNoExtension + ".dtg";
                 using (Stream dtg = new FileStream(dtgPath, FileMode.Open, FileAccess.Read))
                 {
                     //固定長データを読み込む
@@ -111,7 +111,7 @@ namespace BackupDataConverter.Analyze
                 }
 
                 string rtgPath;
-                rtgPath = pathNoExtention + ".rtg";
+                rtgPath = pathNoExtension + ".rtg";
                 using (Stream rtg = new FileStream(rtgPath, FileMode.Open, FileAccess.Read))
                 {
                     var ret2 = this.ExpandRevotachoData(ret.Value, rtg, startTime, endTime);
@@ -265,15 +265,15 @@ namespace BackupDataConverter.Analyze
                 DtgOperationIndex operationIndex = MarshalUtils.ByteArrayToStructure<DtgOperationIndex>(dtgOperationIndexBytes);
 
                 // Dtgファイルの運行データ中記録データ部制御情報を読み込み
-                byte[] operationHeaderss = new byte[OperationHeader.MarshalSize];
-                readSize = digiStream.Read(operationHeaderss, 0, OperationHeader.MarshalSize);
+                byte[] operationHeaderBytes = new byte[OperationHeader.MarshalSize];
+                readSize = digiStream.Read(operationHeaderBytes, 0, OperationHeader.MarshalSize);
                 if (readSize != OperationHeader.MarshalSize)
                 {
                     string msg = string.Format("Read size error: request byte count was {0}, but FileStream.Read() returns {1} bytes.", OperationHeader.MarshalSize, readSize);
                     Log.TraceLog.Write(msg, TraceEventType.Critical);
                     return ReturnValue.CreateDefault<MeasurementDataInfo>(ErrorCode.ReadFailure);
                 }
-                OperationHeader operationHeader = MarshalUtils.ByteArrayToStructure<OperationHeader>(operationHeaderss);
+                OperationHeader operationHeader = MarshalUtils.ByteArrayToStructure<OperationHeader>(operationHeaderBytes);
 
                 DateTime recStart = operationHeader.GetRecStartTimestamp();
                 DateTime recEnd = operationHeader.GetRecEndTimestamp();
@@ -315,7 +315,7 @@ namespace BackupDataConverter.Analyze
                     ReturnValue<Void> ret = this.ExpandDigitachoData_StoreSpeedValues(measurementDataInfo, operationDataBlock, readSize, startDayIndex, startTimeIndex, endDayIndex, endTimeIndex);
                     if (ret.ReturnCode != ErrorCode.None)
                     {
-                        return ret.WrapDefalut<MeasurementDataInfo>(ErrorCode.ExpandFailure, 2);
+                        return ret.WrapDefault<MeasurementDataInfo>(ErrorCode.ExpandFailure, 2);
                     }
 
                     currentOffset = currentOffset - readSize;
@@ -395,15 +395,15 @@ namespace BackupDataConverter.Analyze
                 long fileSize = revoStream.Length;
 
                 // 運行データ中記録データ部制御情報を読み込み
-                byte[] operationHeaderss = new byte[OperationHeader.MarshalSize];
-                int readSize = revoStream.Read(operationHeaderss, 0, OperationHeader.MarshalSize);
+                byte[] operationHeaderBytes = new byte[OperationHeader.MarshalSize];
+                int readSize = revoStream.Read(operationHeaderBytes, 0, OperationHeader.MarshalSize);
                 if (readSize != OperationHeader.MarshalSize)
                 {
                     string msg = string.Format("Read size error: request byte count was {0}, but FileStream.Read() returns {1} bytes.", OperationHeader.MarshalSize, readSize);
                     Log.TraceLog.Write(msg, TraceEventType.Critical);
                     return ReturnValue.CreateDefault<Void>(ErrorCode.ReadFailure);
                 }
-                OperationHeader operationHeader = MarshalUtils.ByteArrayToStructure<OperationHeader>(operationHeaderss);
+                OperationHeader operationHeader = MarshalUtils.ByteArrayToStructure<OperationHeader>(operationHeaderBytes);
 
                 DateTime recStart = operationHeader.GetRecStartTimestamp();
                 DateTime recEnd = operationHeader.GetRecEndTimestamp();
@@ -439,7 +439,7 @@ namespace BackupDataConverter.Analyze
                     var ret = this.ExpandRevotachoData_StoreEngineRevolutionValues(measurementInfo, operationDataBlock, readSize, startDayIndex, startTimeIndex, endDayIndex, endTimeIndex);
                     if (ret.ReturnCode != ErrorCode.None)
                     {
-                        return ret.WrapDefalut<Void>(ErrorCode.ExpandFailure, 2);
+                        return ret.WrapDefault<Void>(ErrorCode.ExpandFailure, 2);
                     }
 
                     currentOffset = currentOffset - readSize;

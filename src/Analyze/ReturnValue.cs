@@ -109,12 +109,12 @@ namespace BackupDataConverter.Analyze
         /// <summary>
         /// Default skipFrames is 2 because this call adds one more frame before Wrap.
         /// </summary>
-        public ReturnValue<U> WrapDefalut<U>(ErrorCode errorCode, int skipFrames = 2)
+        public ReturnValue<U> WrapDefault<U>(ErrorCode errorCode, int skipFrames = 2)
         {
             return Wrap(errorCode, default (U), skipFrames);
         }
 
-        public ReturnValue<U> WrapDefalut<U>(int skipFrames = 2)
+        public ReturnValue<U> WrapDefault<U>(int skipFrames = 2)
         {
             return Wrap(ReturnCode, default (U), skipFrames);
         }

@@ -170,11 +170,11 @@ namespace BackupDataConverter.Convert
         {
             get
             {
-                var entension = DataTypeHelper.Extension(this.Type);
+                var extension = DataTypeHelper.Extension(this.Type);
                 // First throws if no work file ends with the extension for this type, for example
                 // when the list is empty.
                 var returnvalue =  this.WorkFilePathList
-                    .Where(item => item.EndsWith(entension)).First();
+                    .Where(item => item.EndsWith(extension)).First();
                 return returnvalue;
             }
         }

@@ -163,7 +163,7 @@ namespace BackupDataConverter.Convert {
 					var destPath = System.IO.Path.Combine(backupFolder,string.Format("BACKUP_{0}",folderDateString));
 					// The run's backup folder is removed only after its contents have been copied
 					// back.
-					DirectoryAccessor.DeleteIfExsists(destPath);
+					DirectoryAccessor.DeleteIfExists(destPath);
 
 					// Every entry is reported as cancelled, including ones that had succeeded
 					// before the cancel.
@@ -241,10 +241,10 @@ namespace BackupDataConverter.Convert {
 
 						var files = DirectoryAccessor.GetFilesSpecifyExtension(convertInfo.DuplicateFilePath,".*",System.IO.SearchOption.TopDirectoryOnly);
 						foreach(var file in files) {
-							var copyFielName = System.IO.Path.GetFileName(file);
-							var destFileFullPath = System.IO.Path.Combine(pathMkDir,copyFielName);
+							var copyFileName = System.IO.Path.GetFileName(file);
+							var destFileFullPath = System.IO.Path.Combine(pathMkDir,copyFileName);
 							// The copy uses the same path as destFileFullPath.
-							FileAccessor.Copy(file,System.IO.Path.Combine(pathMkDir,copyFielName));
+							FileAccessor.Copy(file,System.IO.Path.Combine(pathMkDir,copyFileName));
 						}
 					}
 				}

@@ -90,7 +90,7 @@ namespace BackupDataConverter.IO {
 		/// フォルダがあれば中身ごと削除します。
 		/// </summary>
 		/// <param name="dir">フォルダパス</param>
-		public static void DeleteIfExsists(string dir) {
+		public static void DeleteIfExists(string dir) {
 			try {
 				Log.MethodStart();
 				if(Directory.Exists(dir)) {
