@@ -340,10 +340,10 @@ namespace BackupDataConverter.Analyze
                 for (int i = 0; i < (HalfSecCountPerDay * MaxRecordDays); i++)
                 {
 
-                    ushort galmetorTemp = measurementDataInfo.DataList[i].Speed;
-                    if (galmetorTemp != ushort.MaxValue)
+                    ushort speed = measurementDataInfo.DataList[i].Speed;
+                    if (speed != ushort.MaxValue)
                     {
-                        distance += this.calcDistance((byte)(galmetorTemp / 10));
+                        distance += this.calcDistance((byte)(speed / 10));
                     }
                     else
                     {

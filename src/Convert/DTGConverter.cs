@@ -87,10 +87,10 @@ namespace BackupDataConverter.Convert {
 
 				this.CopyWorkFiles(data);
 
-				var aifExst = Path.Combine(Path.GetDirectoryName(data.DestFilePath),Path.GetFileNameWithoutExtension(data.DestFilePath) + ".aif");
+				var aifPath = Path.Combine(Path.GetDirectoryName(data.DestFilePath),Path.GetFileNameWithoutExtension(data.DestFilePath) + ".aif");
 				// The .aif is written last; Success is set only after all copies and this write
 				// finish.
-				option.Write(aifExst);
+				option.Write(aifPath);
 
 				data.Result = ConvertResult.Success;
 			} catch(Exception e) {

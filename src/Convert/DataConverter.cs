@@ -235,8 +235,8 @@ namespace BackupDataConverter.Convert {
 					foreach(var convertInfo in convertOkList) {
 						// Each record's files go into a subfolder named after the lowest folder of
 						// the duplicate path; restore relies on this layout.
-						var fileName = DirectoryAccessor.GetLowestFolderName(convertInfo.DuplicateFilePath);
-						var pathMkDir = System.IO.Path.Combine(destPath,fileName);
+						var folderName = DirectoryAccessor.GetLowestFolderName(convertInfo.DuplicateFilePath);
+						var pathMkDir = System.IO.Path.Combine(destPath,folderName);
 						DirectoryAccessor.ExistsCreateIfNeeded(pathMkDir);
 
 						var files = DirectoryAccessor.GetFilesSpecifyExtension(convertInfo.DuplicateFilePath,".*",System.IO.SearchOption.TopDirectoryOnly);
