@@ -14,7 +14,6 @@ namespace BackupDataConverter.Convert
         /// 処理前
         /// </summary>
         BeforeProcessing = 0,
-        Raw = BeforeProcessing,              // = 0
 
         /// <summary>
         /// 成功
@@ -25,7 +24,6 @@ namespace BackupDataConverter.Convert
         /// 失敗
         /// </summary>
         Failure = 2,
-        Error = Failure,            // = 2
 
         /// <summary>
         /// 重複エラー
@@ -41,13 +39,11 @@ namespace BackupDataConverter.Convert
         /// 対象外ファイル
         /// </summary>
         NotRequiredFile = 5,
-        FileNameInValid = NotRequiredFile,  // = 5
 
         /// <summary>
         /// 拡張子無し
         /// </summary>
         InvalidExtension = 6,
-        ExtensionInvalid = InvalidExtension, // = 6
     };
 
     public static class ConvertResultHelper
