@@ -69,10 +69,10 @@ namespace BackupDataConverter
             // The leading "//" is appended to the base path as is, so the log folder is a
             // ConverterLog subfolder of the chosen root.
             string logDirectoryName = "//ConverterLog";
-            if (System.IO.Directory.Exists(@"C:\解析ソフト17"))
+            if (System.IO.Directory.Exists(Constants.DigiTachoUserSoft17.ROOT_DIRECTORY_NEW))
             {
                 // 新データ取り込みツールからの呼び出しの場合
-                executePath = @"C:\解析ソフト17" + logDirectoryName;
+                executePath = Constants.DigiTachoUserSoft17.ROOT_DIRECTORY_NEW + logDirectoryName;
                 System.IO.Directory.CreateDirectory(executePath);
             }
             else

@@ -99,7 +99,7 @@ namespace BackupDataConverter.Analyze
 
                 //デジタコのデータを作成
                 string dtgPath;
-                dtgPath = pathNoExtension + ".dtg";
+                dtgPath = pathNoExtension + Constants.Files.Extensions.Dtg;
                 using (Stream dtg = new FileStream(dtgPath, FileMode.Open, FileAccess.Read))
                 {
                     //固定長データを読み込む
@@ -111,7 +111,7 @@ namespace BackupDataConverter.Analyze
                 }
 
                 string rtgPath;
-                rtgPath = pathNoExtension + ".rtg";
+                rtgPath = pathNoExtension + Constants.Files.Extensions.Rtg;
                 using (Stream rtg = new FileStream(rtgPath, FileMode.Open, FileAccess.Read))
                 {
                     var ret2 = this.ExpandRevotachoData(ret.Value, rtg, startTime, endTime);
@@ -341,7 +341,7 @@ namespace BackupDataConverter.Analyze
                 {
 
                     ushort speed = measurementDataInfo.DataList[i].Speed;
-                    if (speed != ushort.MaxValue)
+                    if (speed != Constants.UnrecordedSpeed)
                     {
                         distance += this.calcDistance((byte)(speed / 10));
                     }

@@ -20,7 +20,7 @@ namespace BackupDataConverter.Analyze
         public MeasurementData()
         {
             // 65535 marks a second with no recorded speed, distinct from a real speed of 0.
-            Speed = 65535;
+            Speed = Constants.UnrecordedSpeed;
             Engine = 0;
             Distance = 0;
         }

@@ -74,7 +74,7 @@ namespace BackupDataConverter.Convert
                 // are tick counts in tenths of a second. Example: 1.5 s of ticks becomes
                 // 000000000F. A negative CarCode hash still formats as hex, so it must not add a
                 // '-' that would break the split.
-                var destFileName = string.Format("{0:X10}_{1:X10}_{2:X10}_{3:X10}_{4:X10}_{5:X10}",
+                var destFileName = string.Format(Constants.Files.DigiTachoFileNameFormat,
                     option.DriveNo,
                     option.DriverCode,
                     option.DigiTachoID,

@@ -33,13 +33,13 @@ namespace BackupDataConverter.Convert {
 				// EUのフォルダの中にdtgファイルしかなかった場合に不正なファイル読み込むとエラーとなる為
 				if(data.WorkFilePathList.Count == 2
 					&& (Path.GetFileNameWithoutExtension(data.WorkFilePathList[0]) == Path.GetFileNameWithoutExtension(data.WorkFilePathList[1]))
-					&& (data.WorkFilePathList.Where(t => Path.GetExtension(t) == ".dtg").Count() == 1)
-					&& (data.WorkFilePathList.Where(t => Path.GetExtension(t) == ".rtg").Count() == 1)
+					&& (data.WorkFilePathList.Where(t => Path.GetExtension(t) == Constants.Files.Extensions.Dtg).Count() == 1)
+					&& (data.WorkFilePathList.Where(t => Path.GetExtension(t) == Constants.Files.Extensions.Rtg).Count() == 1)
 				) {
 
 				} else
 				// EU用
-				if(data.WorkFilePathList.Count == 1 && (data.WorkFilePathList.Where(t => Path.GetExtension(t) == ".dtg").Count() == 1)) {
+				if(data.WorkFilePathList.Count == 1 && (data.WorkFilePathList.Where(t => Path.GetExtension(t) == Constants.Files.Extensions.Dtg).Count() == 1)) {
 					this.CreateDummyRTGFile(data);
 				} else {
 					data.Result = ConvertResult.NotRequiredFile;
@@ -77,7 +77,7 @@ namespace BackupDataConverter.Convert {
 				var parseData = logic.CreateDigiTachoParseData(result.Value);
 
 				var option = new OptionData(parseData,dataSrcCreationTime,dataSrcLastWriteTime);
-				data.DestFilePath = Path.Combine(this.CreateDestDirectory(option.RecStartTimestamp),this.CreateDestFileName(option,".dtg"));
+				data.DestFilePath = Path.Combine(this.CreateDestDirectory(option.RecStartTimestamp),this.CreateDestFileName(option,Constants.Files.Extensions.Dtg));
 
 				//取込対象の確認
 				data = this.DuplicateCheckAndSetResult(data);
@@ -87,7 +87,7 @@ namespace BackupDataConverter.Convert {
 
 				this.CopyWorkFiles(data);
 
-				var aifPath = Path.Combine(Path.GetDirectoryName(data.DestFilePath),Path.GetFileNameWithoutExtension(data.DestFilePath) + ".aif");
+				var aifPath = Path.Combine(Path.GetDirectoryName(data.DestFilePath),Path.GetFileNameWithoutExtension(data.DestFilePath) + Constants.Files.Extensions.Aif);
 				// The .aif is written last; Success is set only after all copies and this write
 				// finish.
 				option.Write(aifPath);
@@ -126,7 +126,7 @@ namespace BackupDataConverter.Convert {
 
 
 				// DTGファイルの情報をベースにRTGファイルを作成する
-				var destRtg = Path.Combine(Path.GetDirectoryName(srcDtg),Path.GetFileNameWithoutExtension(srcDtg) + ".rtg");
+				var destRtg = Path.Combine(Path.GetDirectoryName(srcDtg),Path.GetFileNameWithoutExtension(srcDtg) + Constants.Files.Extensions.Rtg);
 				// The new .rtg is added to the work list so it is copied to the destination with
 				// the .dtg.
 				data.WorkFilePathList.Add(destRtg);

@@ -110,7 +110,7 @@ namespace BackupDataConverter.Convert {
 							var converter = ConverterFactory.CreateInstance(r.Type);
 							// Every file directly in the entry's folder is collected, so the
 							// converter's required-file check sees the full set.
-							var workFiles = DirectoryAccessor.GetFilesSpecifyExtension(f,".*",System.IO.SearchOption.TopDirectoryOnly);
+							var workFiles = DirectoryAccessor.GetFilesSpecifyExtension(f,Constants.Files.Extensions.WildCard,System.IO.SearchOption.TopDirectoryOnly);
 							foreach(var wf in workFiles) {
 								r.WorkFilePathList.Add(wf);
 							}
@@ -150,17 +150,17 @@ namespace BackupDataConverter.Convert {
 					// The backup root is chosen in the same order as in the backup and restore
 					// methods; the three places must stay in step or the folder removed here
 					// differs from the one written.
-					if(System.IO.Directory.Exists("C:\\解析ソフト17")) {
-						backupFolder = "C:\\解析ソフト17" + pathMoveFolder;
+					if(System.IO.Directory.Exists(Constants.DigiTachoUserSoft17.ROOT_DIRECTORY_NEW)) {
+						backupFolder = Constants.DigiTachoUserSoft17.ROOT_DIRECTORY_NEW + pathMoveFolder;
 					} else if(System.IO.Directory.Exists("C:\\ExampleVendor\\DigiTachoUserSoft17")) {
 						backupFolder = "C:\\ExampleVendor\\DigiTachoUserSoft17" + pathMoveFolder;
 					} else {
 						backupFolder = Constants.RootDirectory + pathMoveFolder;
 					}
 
-					var folderDateString = new DateTime(nowTicks).ToString("yyyyMMddHHmmssfff");
+					var folderDateString = new DateTime(nowTicks).ToString(Constants.Files.BACKUP_FOLDER_DATETIME_FORMAT);
 
-					var destPath = System.IO.Path.Combine(backupFolder,string.Format("BACKUP_{0}",folderDateString));
+					var destPath = System.IO.Path.Combine(backupFolder,string.Format(Constants.Files.BACKUP_FOLDER_FORMAT,folderDateString));
 					// The run's backup folder is removed only after its contents have been copied
 					// back.
 					DirectoryAccessor.DeleteIfExists(destPath);
@@ -188,7 +188,7 @@ namespace BackupDataConverter.Convert {
 				if(convertOkList.Count() > 0) {
 					foreach(var convertInfo in convertOkList) {
 						var dir = System.IO.Path.GetDirectoryName(convertInfo.DestFilePath);
-						var searchName = System.IO.Path.GetFileNameWithoutExtension(convertInfo.DestFilePath) + ".*";
+						var searchName = System.IO.Path.GetFileNameWithoutExtension(convertInfo.DestFilePath) + Constants.Files.Extensions.WildCard;
 
 						var files = System.IO.Directory.EnumerateFiles(dir,searchName);
 						foreach(var file in files) {
@@ -216,8 +216,8 @@ namespace BackupDataConverter.Convert {
 
 					//ConverterLogファイルの移行フォルダ名チェック
 					var pathMoveFolder = "//ConverterLog//backup";
-					if(System.IO.Directory.Exists("C:\\解析ソフト17")) {
-						backupFolder = "C:\\解析ソフト17" + pathMoveFolder;
+					if(System.IO.Directory.Exists(Constants.DigiTachoUserSoft17.ROOT_DIRECTORY_NEW)) {
+						backupFolder = Constants.DigiTachoUserSoft17.ROOT_DIRECTORY_NEW + pathMoveFolder;
 						System.IO.Directory.CreateDirectory(backupFolder);
 					} else if(System.IO.Directory.Exists("C:\\ExampleVendor\\DigiTachoUserSoft17")) {
 						backupFolder = "C:\\ExampleVendor\\DigiTachoUserSoft17" + pathMoveFolder;
@@ -227,9 +227,9 @@ namespace BackupDataConverter.Convert {
 						System.IO.Directory.CreateDirectory(backupFolder);
 					}
 
-					var folderDateString = new DateTime(nowTicks).ToString("yyyyMMddHHmmssfff");
+					var folderDateString = new DateTime(nowTicks).ToString(Constants.Files.BACKUP_FOLDER_DATETIME_FORMAT);
 
-					var destPath = System.IO.Path.Combine(backupFolder,string.Format("BACKUP_{0}",folderDateString));
+					var destPath = System.IO.Path.Combine(backupFolder,string.Format(Constants.Files.BACKUP_FOLDER_FORMAT,folderDateString));
 					DirectoryAccessor.ExistsCreateIfNeeded(destPath);
 
 					foreach(var convertInfo in convertOkList) {
@@ -239,7 +239,7 @@ namespace BackupDataConverter.Convert {
 						var pathMkDir = System.IO.Path.Combine(destPath,folderName);
 						DirectoryAccessor.ExistsCreateIfNeeded(pathMkDir);
 
-						var files = DirectoryAccessor.GetFilesSpecifyExtension(convertInfo.DuplicateFilePath,".*",System.IO.SearchOption.TopDirectoryOnly);
+						var files = DirectoryAccessor.GetFilesSpecifyExtension(convertInfo.DuplicateFilePath,Constants.Files.Extensions.WildCard,System.IO.SearchOption.TopDirectoryOnly);
 						foreach(var file in files) {
 							var copyFileName = System.IO.Path.GetFileName(file);
 							var destFileFullPath = System.IO.Path.Combine(pathMkDir,copyFileName);
@@ -269,7 +269,7 @@ namespace BackupDataConverter.Convert {
 				if(convertOkList.Count() > 0) {
 					foreach(var convertInfo in convertOkList) {
 						var dir = System.IO.Path.GetDirectoryName(convertInfo.DuplicateFilePath);
-						var searchName = System.IO.Path.GetFileNameWithoutExtension(convertInfo.DuplicateFilePath) + ".*";
+						var searchName = System.IO.Path.GetFileNameWithoutExtension(convertInfo.DuplicateFilePath) + Constants.Files.Extensions.WildCard;
 
 						var files = System.IO.Directory.EnumerateFiles(dir,searchName);
 						foreach(var file in files) {
@@ -296,8 +296,8 @@ namespace BackupDataConverter.Convert {
 
 					//ConverterLogファイルの移行フォルダ名チェック
 					var pathMoveFolder = "//ConverterLog//backup";
-					if(System.IO.Directory.Exists("C:\\解析ソフト17")) {
-						backupFolder = "C:\\解析ソフト17" + pathMoveFolder;
+					if(System.IO.Directory.Exists(Constants.DigiTachoUserSoft17.ROOT_DIRECTORY_NEW)) {
+						backupFolder = Constants.DigiTachoUserSoft17.ROOT_DIRECTORY_NEW + pathMoveFolder;
 						System.IO.Directory.CreateDirectory(backupFolder);
 					} else if(System.IO.Directory.Exists("C:\\ExampleVendor\\DigiTachoUserSoft17")) {
 						backupFolder = "C:\\ExampleVendor\\DigiTachoUserSoft17" + pathMoveFolder;
@@ -307,9 +307,9 @@ namespace BackupDataConverter.Convert {
 						System.IO.Directory.CreateDirectory(backupFolder);
 					}
 
-					var folderDateString = new DateTime(nowTicks).ToString("yyyyMMddHHmmssfff");
+					var folderDateString = new DateTime(nowTicks).ToString(Constants.Files.BACKUP_FOLDER_DATETIME_FORMAT);
 
-					var destPath = System.IO.Path.Combine(backupFolder,string.Format("BACKUP_{0}",folderDateString));
+					var destPath = System.IO.Path.Combine(backupFolder,string.Format(Constants.Files.BACKUP_FOLDER_FORMAT,folderDateString));
 
 					var filePathList = System.IO.Directory.EnumerateFiles(destPath,"*.*",System.IO.SearchOption.AllDirectories);
 					foreach(var file in filePathList) {

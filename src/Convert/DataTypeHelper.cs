@@ -11,7 +11,7 @@ namespace BackupDataConverter.Convert {
 		public static string Extension(this DataType type) {
 			// Indexed by the enum's numeric value, so this order must follow DataType; a value of
 			// 3 or more throws IndexOutOfRangeException.
-			string[] ext = new string[]{ ".dtg",".sdd","不明",};
+			string[] ext = new string[]{ Constants.Files.Extensions.Dtg,Constants.Files.Extensions.Sdd,"不明",};
 			return ext[((int)type)];
 		}
 

@@ -41,7 +41,7 @@ namespace BackupDataConverter.Convert {
 				// 解析ソフトの作成したオプションデータファイルからファイル名の値を取る
 				var aifPath = data.WorkFilePathList.First(t => Path.GetExtension(t) == Constants.Files.Extensions.Aif);
 				var option = new OptionData(new MDIGI14OptionDataReader().Read(aifPath));
-				data.DestFilePath = Path.Combine(this.CreateDestDirectory(option.RecStartTimestamp),this.CreateDestFileName(option,".sdd"));
+				data.DestFilePath = Path.Combine(this.CreateDestDirectory(option.RecStartTimestamp),this.CreateDestFileName(option,Constants.Files.Extensions.Sdd));
 
 				//取込対象の確認
 				data = this.DuplicateCheckAndSetResult(data);

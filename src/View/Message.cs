@@ -81,7 +81,7 @@ namespace BackupDataConverter.View
                 string messageStr = messageTuple.Item2;
 
                 messageStr = messageStr + Environment.NewLine;
-                return MessageBox.Show(messageStr, "利用者ソフト17運行データ取り込みツール", buttonType, msgIcon);
+                return MessageBox.Show(messageStr, Constants.Strings.DefaultMessageTitle, buttonType, msgIcon);
             }
             finally
             {
@@ -117,7 +117,7 @@ namespace BackupDataConverter.View
                 messageStr = string.Format(messageStr, insertStr);
 
                 messageStr = messageStr + Environment.NewLine;
-                return MessageBox.Show(messageStr, "利用者ソフト17運行データ取り込みツール", buttonType, msgIcon);
+                return MessageBox.Show(messageStr, Constants.Strings.DefaultMessageTitle, buttonType, msgIcon);
             }
             finally
             {

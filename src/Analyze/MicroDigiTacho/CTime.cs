@@ -20,7 +20,7 @@ namespace BackupDataConverter.Analyze.MicroDigiTacho
         public DateTime ToDateTime()
         {
             // For example, Time = 86400 gives 2013-01-02 00:00:00.
-            return new DateTime(2013, 1, 1).AddSeconds(this.Time);
+            return Constants.Times.DeviceDefaultTimeStamp.AddSeconds(this.Time);
         }
     }
 }
