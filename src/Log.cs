@@ -219,8 +219,7 @@ namespace BackupDataConverter
             set
             {
                 retentionPeriod = value;
-                DateTime baseTime = DateTime.Now;
-                deleteOldFile(fileNamePrefix, baseTime, retentionPeriod);
+                deleteOldFile(fileNamePrefix, DateTime.Now, retentionPeriod);
             }
         }
 
@@ -272,7 +271,7 @@ namespace BackupDataConverter
             {
                 // Wraps strings in doubled quotes so they stay literal inside the quoted CSV field
                 // Write produces.
-                return   "\"" + "\"" + arg + "\"" + "\"" ;
+                return "\"\"" + arg + "\"\"";
             }
             else
                 return arg.ToString();

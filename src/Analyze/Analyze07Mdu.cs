@@ -98,8 +98,7 @@ namespace BackupDataConverter.Analyze
                 ReturnValue<MeasurementDataInfo> ret = null;
 
                 //デジタコのデータを作成
-                string dtgPath;
-                dtgPath = pathNoExtension + Constants.Files.Extensions.Dtg;
+                string dtgPath = pathNoExtension + Constants.Files.Extensions.Dtg;
                 using (Stream dtg = new FileStream(dtgPath, FileMode.Open, FileAccess.Read))
                 {
                     //固定長データを読み込む
@@ -110,8 +109,7 @@ namespace BackupDataConverter.Analyze
                     }
                 }
 
-                string rtgPath;
-                rtgPath = pathNoExtension + Constants.Files.Extensions.Rtg;
+                string rtgPath = pathNoExtension + Constants.Files.Extensions.Rtg;
                 using (Stream rtg = new FileStream(rtgPath, FileMode.Open, FileAccess.Read))
                 {
                     var ret2 = this.ExpandRevotachoData(ret.Value, rtg, startTime, endTime);
@@ -180,11 +178,9 @@ namespace BackupDataConverter.Analyze
                 parseData.RecStopDistance = (int)this.operationInfo.RecStopDistance;
                 parseData.DriveDistance = parseData.RecStopDistance - parseData.RecStartDistance;
 
-                TimeSpan driveTimeSpan = DigiTachoUtils.GetDriveTimeSpan(measurementDataInfo, parseData.RecStartTimestamp, parseData.RecStopTimestamp);
-                parseData.DriveTimeSpan = driveTimeSpan;
+                parseData.DriveTimeSpan = DigiTachoUtils.GetDriveTimeSpan(measurementDataInfo, parseData.RecStartTimestamp, parseData.RecStopTimestamp);
 
-                MaxSpeedInfo maxSpeedInfo = DigiTachoUtils.GetMaxSpeed(measurementDataInfo, parseData.RecStartTimestamp, parseData.RecStopTimestamp);
-                parseData.MaxSpeed = maxSpeedInfo.Speed;
+                parseData.MaxSpeed = DigiTachoUtils.GetMaxSpeed(measurementDataInfo, parseData.RecStartTimestamp, parseData.RecStopTimestamp).Speed;
 
                 DigiTachoUtils.SetMaxDriveTimeSpan(parseData, measurementDataInfo);
 

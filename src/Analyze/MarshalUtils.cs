@@ -14,8 +14,7 @@ namespace BackupDataConverter.Analyze
 
             try
             {
-                T structure = (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
-                return structure;
+                return (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
             }
             finally
             {

@@ -97,13 +97,12 @@ namespace BackupDataConverter.Analyze
 
             // Uses the private parameterless constructor so no extra stack lookup happens; the
             // copied history is passed in directly.
-            var wrapped = new ReturnValue<U>
+            return new ReturnValue<U>
             {
                 ReturnCode = errorCode,
                 Value = value,
                 ReturnHistory = newHistory
             };
-            return wrapped;
         }
 
         /// <summary>

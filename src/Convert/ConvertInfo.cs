@@ -173,9 +173,8 @@ namespace BackupDataConverter.Convert
                 var extension = DataTypeHelper.Extension(this.Type);
                 // First throws if no work file ends with the extension for this type, for example
                 // when the list is empty.
-                var returnvalue =  this.WorkFilePathList
+                return this.WorkFilePathList
                     .Where(item => item.EndsWith(extension)).First();
-                return returnvalue;
             }
         }
     }

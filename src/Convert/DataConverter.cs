@@ -244,7 +244,7 @@ namespace BackupDataConverter.Convert {
 							var copyFileName = System.IO.Path.GetFileName(file);
 							var destFileFullPath = System.IO.Path.Combine(pathMkDir,copyFileName);
 							// The copy uses the same path as destFileFullPath.
-							FileAccessor.Copy(file,System.IO.Path.Combine(pathMkDir,copyFileName));
+							FileAccessor.Copy(file,destFileFullPath);
 						}
 					}
 				}

@@ -114,8 +114,8 @@ namespace BackupDataConverter.Analyze._07MDU
 				int minute = ReadBcd(RecStartTimestamp[4]);
 				// The last byte is a plain binary count of half seconds, not BCD. For example,
 				// 0x75 = 117 gives 58 seconds and 500 milliseconds.
-				int second = (int)RecStartTimestamp[5] / 2;
-				int millisecond = ((int)RecStartTimestamp[5] % 2) * 500;
+				int second = RecStartTimestamp[5] / 2;
+				int millisecond = (RecStartTimestamp[5] % 2) * 500;
 				// Any bad field, such as month 0 from an all-zero record, makes the constructor
 				// throw, and the catch below maps that to DateTime.MinValue.
 				return new DateTime(year, month, day, hour, minute, second, millisecond);
@@ -141,8 +141,7 @@ namespace BackupDataConverter.Analyze._07MDU
 			RecStartTimestamp[4] = ConvertToBcd((byte)timestamp.Minute);
 			// This inverts the getter. For 58.7 s it gives 58*2 + 700/500 = 117, so any fraction
 			// below 500 ms is lost.
-			int r = ((timestamp.Second * 2) + (timestamp.Millisecond / 500));
-			RecStartTimestamp[5] = (byte)r;
+			RecStartTimestamp[5] = (byte)((timestamp.Second * 2) + (timestamp.Millisecond / 500));
 		}
 
 		/// <summary>
@@ -160,8 +159,8 @@ namespace BackupDataConverter.Analyze._07MDU
 				int day = ReadBcd(RecEndTimestamp[2]);
 				int hour = ReadBcd(RecEndTimestamp[3]);
 				int minute = ReadBcd(RecEndTimestamp[4]);
-				int second = (int)RecEndTimestamp[5] / 2;
-				int millisecond = ((int)RecEndTimestamp[5] % 2) * 500;
+				int second = RecEndTimestamp[5] / 2;
+				int millisecond = (RecEndTimestamp[5] % 2) * 500;
 				return new DateTime(year, month, day, hour, minute, second, millisecond);
 			}
 			catch
@@ -180,8 +179,7 @@ namespace BackupDataConverter.Analyze._07MDU
 			RecEndTimestamp[2] = ConvertToBcd((byte)timestamp.Day);
 			RecEndTimestamp[3] = ConvertToBcd((byte)timestamp.Hour);
 			RecEndTimestamp[4] = ConvertToBcd((byte)timestamp.Minute);
-			int r = ((timestamp.Second * 2) + (timestamp.Millisecond / 500));
-			RecEndTimestamp[5] = (byte)r;
+			RecEndTimestamp[5] = (byte)((timestamp.Second * 2) + (timestamp.Millisecond / 500));
 		}
 
 		/// <summary>
@@ -245,11 +243,9 @@ namespace BackupDataConverter.Analyze._07MDU
 		{
 			try
 			{
-				int r = 0;
 				// This never fails on non-digit bytes, so the catch is reached only if the array
 				// is null. Otherwise the result is never -1.
-				r = atoi_kai(DriverCode);                  /* アスキー文字列以外を含むことあり */
-				return r;
+				return atoi_kai(DriverCode);                  /* アスキー文字列以外を含むことあり */
 			}
 			catch
 			{
@@ -264,9 +260,7 @@ namespace BackupDataConverter.Analyze._07MDU
 		{
 			try
 			{
-				int r = 0;
-				r = atoi_kai(AssistantCode);                  /* アスキー文字列以外を含むことあり */
-				return r;
+				return atoi_kai(AssistantCode);                  /* アスキー文字列以外を含むことあり */
 			}
 			catch
 			{
@@ -281,9 +275,7 @@ namespace BackupDataConverter.Analyze._07MDU
 		{
 			try
 			{
-				int r = 0;
-				r = atoi_kai(AreaCode1);                  /* アスキー文字列以外を含むことあり */
-				return r;
+				return atoi_kai(AreaCode1);                  /* アスキー文字列以外を含むことあり */
 			}
 			catch
 			{
@@ -298,9 +290,7 @@ namespace BackupDataConverter.Analyze._07MDU
 		{
 			try
 			{
-				int r = 0;
-				r = atoi_kai(AreaCode2);                  /* アスキー文字列以外を含むことあり */
-				return r;
+				return atoi_kai(AreaCode2);                  /* アスキー文字列以外を含むことあり */
 			}
 			catch
 			{
@@ -315,9 +305,7 @@ namespace BackupDataConverter.Analyze._07MDU
 		{
 			try
 			{
-				int r = 0;
-				r = atoi_kai(AreaCode3);                  /* アスキー文字列以外を含むことあり */
-				return r;
+				return atoi_kai(AreaCode3);                  /* アスキー文字列以外を含むことあり */
 			}
 			catch
 			{
@@ -332,9 +320,7 @@ namespace BackupDataConverter.Analyze._07MDU
 		{
 			try
 			{
-				int r = 0;
-				r = atoi_kai(AreaCode4);                  /* アスキー文字列以外を含むことあり */
-				return r;
+				return atoi_kai(AreaCode4);                  /* アスキー文字列以外を含むことあり */
 			}
 			catch
 			{
@@ -349,9 +335,7 @@ namespace BackupDataConverter.Analyze._07MDU
 		{
 			try
 			{
-				int r = 0;
-				r = atoi_kai(AreaCode5);                  /* アスキー文字列以外を含むことあり */
-				return r;
+				return atoi_kai(AreaCode5);                  /* アスキー文字列以外を含むことあり */
 			}
 			catch
 			{
